@@ -1,0 +1,10 @@
+namespace BELLEZA {
+    #region LogLevel
+    public enum LogLevel {
+        Debug,
+        Overview,
+        Error
+    }
+    #endregion LogLevel
+
+}
