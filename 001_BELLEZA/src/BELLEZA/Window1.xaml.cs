@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using Microsoft.Reporting.WinForms;
-using BELLEZA.Report;
-using BELLEZA.CodaBibNS;
 
 
 
