@@ -9,4 +9,7 @@ namespace BELLEZA {
         void DoEdit();
     }
 
+    public interface iSD_Delete {
+    }
+
 }
