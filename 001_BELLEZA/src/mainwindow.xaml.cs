@@ -41,7 +41,7 @@ namespace BELLEZA
 		public MainWindow()
 		{
 			InitializeComponent();
-			this.Title = Title + " v" + gf.AssemblyVersion;
+			this.Title = Title + " v" + CodaBib.gf.AssemblyVersion;
 			lvDispT = new DispatcherTimer();
 			lvDispT.Tick += new EventHandler(lvDispT_Tick);
 			Task.Factory.StartNew(UpdateCheck);
@@ -116,7 +116,7 @@ namespace BELLEZA
 
 		private void mnuCheckUpdate_Click(object sender, RoutedEventArgs e)
 		{
-			gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
+			CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
 			wUpdateCheck lvUpdWnd = new wUpdateCheck();
 			lvUpdWnd.ShowDialog();
 
@@ -133,7 +133,7 @@ namespace BELLEZA
 				string[] lvLS = lvS.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 				if (lvLS.Length < 3)
 					return;
-				int lvVerInt = Convert.ToInt32(gf.AssemblyVersion.Replace(".", string.Empty));
+				int lvVerInt = Convert.ToInt32(CodaBib.gf.AssemblyVersion.Replace(".", string.Empty));
 				int lvActVerInt = Convert.ToInt32(lvLS[0].Replace(".", string.Empty));
 				if (lvActVerInt > lvVerInt)
 				{
@@ -171,8 +171,8 @@ namespace BELLEZA
 			{
 				try
 				{
-					gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, false, true);
-					gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
+					CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, false, true);
+					CodaBib.gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
 					DateTime lvDT = DateTime.Now;
 					_SaveDlg.FileName = "Backup_" + lvDT.ToString("ddMMyyyy_HHmmss");
 					if (_SaveDlg.ShowDialog().GetValueOrDefault())
@@ -288,7 +288,7 @@ namespace BELLEZA
 								if (lvABG > 0)
 								{
 									gv.Prot.tblEvents.AcceptChanges();
-									gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
+									CodaBib.gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
 								}
 								MessageBox.Show("Es wurden: " + lvABG.ToString() + Environment.NewLine + "Doppelte Buchungen gelöscht.", "", MessageBoxButton.OK, MessageBoxImage.Information);
 							}

@@ -78,7 +78,7 @@ namespace ZE03Import
                 BELLEZA.App.SD_ApplyDefaults(_SD, false);
                 //speichern:
                 _SD.AcceptChanges();
-                LansaLin.gf.SaveSerObj(_StammdatenDat, _SD, true, false);
+                CodaBib.gf.SaveSerObj(_StammdatenDat, _SD, true, false);
 
             }
             catch (Exception ex)

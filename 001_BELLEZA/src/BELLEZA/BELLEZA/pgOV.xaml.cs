@@ -298,8 +298,8 @@ namespace BELLEZA
                 try
                 {
                     gv.Prot.AcceptChanges();
-                    gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
-                    gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, false, true);
+                    CodaBib.gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
+                    CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, false, true);
                 }
                 catch (Exception ex)
                 {
@@ -415,7 +415,7 @@ namespace BELLEZA
 
                     // Dienst erreichen
                     Log.AddLine_Mthd(LogLevel.Overview, "Verbinde zu: " + lvOptRow.GSMExchangeIP + ":" + lvOptRow.GSMExchangePort);
-                    ChannelFactory<IDataExchange> lvChannel = new ChannelFactory<IDataExchange>(lvBinding, "net.tcp://" + lvOptRow.GSMExchangeIP + ":" + lvOptRow.GSMExchangePort + "/DataExchange");
+                    ChannelFactory<IDataExchange> lvChannel = new ChannelFactory<IDataExchange>(lvBinding, new EndpointAddress("net.tcp://" + lvOptRow.GSMExchangeIP + ":" + lvOptRow.GSMExchangePort + "/DataExchange"));
                     IDataExchange lvDE = lvChannel.CreateChannel();
 
                     Log.AddLine_Mthd(LogLevel.Overview, "Hole Daten...");
@@ -437,7 +437,7 @@ namespace BELLEZA
                         try
                         {
                             gv.Prot.AcceptChanges();
-                            gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
+                            CodaBib.gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
 
                             lvDE.LoescheAlleDaten();
                         }

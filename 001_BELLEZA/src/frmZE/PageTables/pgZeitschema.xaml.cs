@@ -40,7 +40,7 @@ namespace BELLEZA
                         gv.Stammdaten.tblZS_Tag.AddtblZS_TagRow(ds[i]);
                     
                     gv.Stammdaten.AcceptChanges();
-                    gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
+                    CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
                     dataGrid1.SelectedIndex = dataGrid1.Items.Count - 1;
                 }
             }

@@ -72,7 +72,7 @@ namespace BELLEZA {
 				try {
 					gv.Stammdaten.tblTransponder.AddtblTransponderRow(r);
 					gv.Stammdaten.tblTransponder.AcceptChanges();
-                    gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
+                    CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
 					dataGrid1.SelectedIndex = dataGrid1.Items.Count - 1;
 				} catch (Exception ex) {
 					gf.ShowExc(ex);
@@ -91,7 +91,7 @@ namespace BELLEZA {
                     };
                     if (dlg.ShowDialog() == true) {
                         gv.Stammdaten.tblTransponder.AcceptChanges();
-                        gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
+                        CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
                     } else r.RejectChanges();
                 }
             }
