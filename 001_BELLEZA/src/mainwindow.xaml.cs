@@ -129,7 +129,7 @@ namespace BELLEZA
 				Thread.Sleep(1000);
 				WebClient lvClient = new WebClient();
 				lvClient.Proxy = null;
-				string lvS = lvClient.DownloadString("http://updates.example/belleza/version.txt");
+				string lvS = lvClient.DownloadString(gc.VersionURL);
 				string[] lvLS = lvS.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 				if (lvLS.Length < 3)
 					return;
@@ -157,7 +157,7 @@ namespace BELLEZA
 		{
 			try
 			{
-				Process.Start(gc.StartupDir + "ZE03TimeBeschreibung.pdf");
+				Process.Start(new ProcessStartInfo(gc.StartupDir + "ZE03TimeBeschreibung.pdf") { UseShellExecute = true });
 			}
 			catch (Exception x)
 			{
@@ -231,7 +231,7 @@ namespace BELLEZA
 							{
 								lvFS.Write(lvBak.Prot, 0, lvBak.Prot.Length);
 							}
-							Process.Start(Application.ResourceAssembly.Location, "/NoInstaceCheck");
+							Process.Start(Environment.ProcessPath, "/NoInstaceCheck");
 							Environment.Exit(0);
 						}
 					}

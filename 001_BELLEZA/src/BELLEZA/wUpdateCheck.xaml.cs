@@ -45,8 +45,8 @@ namespace BELLEZA
       try
       {
         WebClient c = new WebClient() { Proxy = null };
-        string lvChangeLogDownloaded = c.DownloadString("http://www.update-server.example/belleza/changelog.txt");
-        string lvVersionDownloaded = c.DownloadString("http://www.update-server.example/belleza/version.txt");
+        string lvChangeLogDownloaded = c.DownloadString(new Uri(new Uri(gc.VersionURL), "changelog.txt"));
+        string lvVersionDownloaded = c.DownloadString(gc.VersionURL);
         string[] lvLS = lvVersionDownloaded.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         if (lvLS.Length < 3) throw new System.Exception("Versions Info ungültig.");
         this.Dispatcher.Invoke(new Action(() =>
