@@ -41,7 +41,7 @@ namespace BELLEZA
 		public MainWindow()
 		{
 			InitializeComponent();
-			this.Title = Title + " v" + gf.AssemblyVersion;
+			this.Title = Title + " v" + CodaBib.gf.AssemblyVersion;
 			lvDispT = new DispatcherTimer();
 			lvDispT.Tick += new EventHandler(lvDispT_Tick);
 			Task.Factory.StartNew(UpdateCheck);
@@ -116,7 +116,7 @@ namespace BELLEZA
 
 		private void mnuCheckUpdate_Click(object sender, RoutedEventArgs e)
 		{
-			gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
+			CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, true, false);
 			wUpdateCheck lvUpdWnd = new wUpdateCheck();
 			lvUpdWnd.ShowDialog();
 
@@ -129,11 +129,11 @@ namespace BELLEZA
 				Thread.Sleep(1000);
 				WebClient lvClient = new WebClient();
 				lvClient.Proxy = null;
-				string lvS = lvClient.DownloadString("http://updates.example/belleza/version.txt");
+				string lvS = lvClient.DownloadString(gc.VersionURL);
 				string[] lvLS = lvS.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 				if (lvLS.Length < 3)
 					return;
-				int lvVerInt = Convert.ToInt32(gf.AssemblyVersion.Replace(".", string.Empty));
+				int lvVerInt = Convert.ToInt32(CodaBib.gf.AssemblyVersion.Replace(".", string.Empty));
 				int lvActVerInt = Convert.ToInt32(lvLS[0].Replace(".", string.Empty));
 				if (lvActVerInt > lvVerInt)
 				{
@@ -157,7 +157,7 @@ namespace BELLEZA
 		{
 			try
 			{
-				Process.Start(gc.StartupDir + "ZE03TimeBeschreibung.pdf");
+				Process.Start(new ProcessStartInfo(gc.StartupDir + "ZE03TimeBeschreibung.pdf") { UseShellExecute = true });
 			}
 			catch (Exception x)
 			{
@@ -171,8 +171,8 @@ namespace BELLEZA
 			{
 				try
 				{
-					gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, false, true);
-					gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
+					CodaBib.gf.SaveSerObj(gc.StammdatenDat, gv.Stammdaten, false, true);
+					CodaBib.gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
 					DateTime lvDT = DateTime.Now;
 					_SaveDlg.FileName = "Backup_" + lvDT.ToString("ddMMyyyy_HHmmss");
 					if (_SaveDlg.ShowDialog().GetValueOrDefault())
@@ -231,7 +231,7 @@ namespace BELLEZA
 							{
 								lvFS.Write(lvBak.Prot, 0, lvBak.Prot.Length);
 							}
-							Process.Start(Application.ResourceAssembly.Location, "/NoInstaceCheck");
+							Process.Start(Environment.ProcessPath, "/NoInstaceCheck");
 							Environment.Exit(0);
 						}
 					}
@@ -288,7 +288,7 @@ namespace BELLEZA
 								if (lvABG > 0)
 								{
 									gv.Prot.tblEvents.AcceptChanges();
-									gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
+									CodaBib.gf.SaveSerObj(gc.ProtDat, gv.Prot, false, true);
 								}
 								MessageBox.Show("Es wurden: " + lvABG.ToString() + Environment.NewLine + "Doppelte Buchungen gelöscht.", "", MessageBoxButton.OK, MessageBoxImage.Information);
 							}
