@@ -39,7 +39,7 @@ namespace BELLEZA
             Datum = lvE.BuchungsDatum.Date,
             Vorname = lvM.Vorname,
             Name = lvM.Name,
-            Abteilung = lvM.Abteilung,
+            Abteilung = lvM["Abteilung"] as string,
             UrlaubsArt = CodaBib.gf.GetDescription((eBuchungsArt)lvE.BuchungsArt)
           });
         }
