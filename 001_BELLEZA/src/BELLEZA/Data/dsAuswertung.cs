@@ -52,6 +52,8 @@ namespace BELLEZA
                 Columns.Add("AuswertungBis", typeof(DateTime));
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblAllgemeinRow this[int pIndex] { get { return (tblAllgemeinRow)Rows[pIndex]; } }
 
             public tblAllgemeinRow NewtblAllgemeinRow() { return (tblAllgemeinRow)NewRow(); }
@@ -97,6 +99,8 @@ namespace BELLEZA
                 Columns.Add("SaldoUeberstd", typeof(int));
                 Columns.Add("Krank", typeof(int));
             }
+
+            public int Count { get { return Rows.Count; } }
 
             public tblJahrRow this[int pIndex] { get { return (tblJahrRow)Rows[pIndex]; } }
 
@@ -154,6 +158,8 @@ namespace BELLEZA
                 Columns.Add("SaldoUrlaub", typeof(double));
                 Columns.Add("SaldoKrank", typeof(int));
             }
+
+            public int Count { get { return Rows.Count; } }
 
             public tblWMRow this[int pIndex] { get { return (tblWMRow)Rows[pIndex]; } }
 

@@ -57,6 +57,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblBuchungen1Row this[int pIndex] { get { return (tblBuchungen1Row)Rows[pIndex]; } }
 
             public tblBuchungen1Row NewtblBuchungen1Row() { return (tblBuchungen1Row)NewRow(); }
@@ -111,6 +113,8 @@ namespace BELLEZA
                 Columns.Add("ZFID", typeof(int));
                 Columns.Add("BuchungsArtZeit", typeof(int));
             }
+
+            public int Count { get { return Rows.Count; } }
 
             public tblBuchungen2Row this[int pIndex] { get { return (tblBuchungen2Row)Rows[pIndex]; } }
 

@@ -48,6 +48,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblEventsRow this[int pIndex] { get { return (tblEventsRow)Rows[pIndex]; } }
 
             public tblEventsRow NewtblEventsRow() { return (tblEventsRow)NewRow(); }

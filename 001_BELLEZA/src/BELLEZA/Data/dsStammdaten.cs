@@ -99,6 +99,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblMitarbeiterRow this[int pIndex] { get { return (tblMitarbeiterRow)Rows[pIndex]; } }
 
             public tblMitarbeiterRow NewtblMitarbeiterRow() { return (tblMitarbeiterRow)NewRow(); }
@@ -159,6 +161,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["Abteilung"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblAbteilungenRow this[int pIndex] { get { return (tblAbteilungenRow)Rows[pIndex]; } }
 
             public tblAbteilungenRow NewtblAbteilungenRow() { return (tblAbteilungenRow)NewRow(); }
@@ -208,6 +212,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblZeitschemasRow this[int pIndex] { get { return (tblZeitschemasRow)Rows[pIndex]; } }
 
             public tblZeitschemasRow NewtblZeitschemasRow() { return (tblZeitschemasRow)NewRow(); }
@@ -253,6 +259,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["TagID"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblZS_TagRow this[int pIndex] { get { return (tblZS_TagRow)Rows[pIndex]; } }
 
             public tblZS_TagRow NewtblZS_TagRow() { return (tblZS_TagRow)NewRow(); }
@@ -286,6 +294,8 @@ namespace BELLEZA
                 Columns.Add("Bez", typeof(string));
                 PrimaryKey = new DataColumn[] { Columns["TP"] };
             }
+
+            public int Count { get { return Rows.Count; } }
 
             public tblTransponderRow this[int pIndex] { get { return (tblTransponderRow)Rows[pIndex]; } }
 
@@ -335,6 +345,8 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
+            public int Count { get { return Rows.Count; } }
+
             public tblTerminalsRow this[int pIndex] { get { return (tblTerminalsRow)Rows[pIndex]; } }
 
             public tblTerminalsRow NewtblTerminalsRow() { return (tblTerminalsRow)NewRow(); }
@@ -380,6 +392,8 @@ namespace BELLEZA
                 Columns.Add(new DataColumn("TageNachOstern", typeof(short)) { DefaultValue = 0 });
                 Columns.Add(new DataColumn("Activ", typeof(bool)) { DefaultValue = true });
             }
+
+            public int Count { get { return Rows.Count; } }
 
             public tblFeiertageRow this[int pIndex] { get { return (tblFeiertageRow)Rows[pIndex]; } }
 
@@ -429,6 +443,8 @@ namespace BELLEZA
                 Columns.Add(new DataColumn("JahresEndeKrankSaldo0", typeof(bool)) { DefaultValue = false });
                 Columns.Add("LastNewVersion", typeof(string));
             }
+
+            public int Count { get { return Rows.Count; } }
 
             public tblOptionsRow this[int pIndex] { get { return (tblOptionsRow)Rows[pIndex]; } }
 

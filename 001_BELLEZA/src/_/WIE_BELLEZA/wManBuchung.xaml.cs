@@ -58,7 +58,7 @@ namespace BELLEZA
 							throw new Exception("Von Datum muss < Bis Datum sein!");
 
 						eBuchungsArt lvBAS = eBuchungsArt.Krank;
-						lvBAS += cmbSonstiges.SelectedIndex;
+						lvBAS += (byte)cmbSonstiges.SelectedIndex;
 						IEnumerable<dsProt.tblEventsRow> xex =
 							from e2 in gv.Prot.tblEvents
 							where e2.MitID == _M.ID && e2.BuchungsDatum.Date >= vonS.Date && e2.BuchungsDatum.Date <= bisS.Date && e2.BuchungsArt == (byte)
