@@ -97,7 +97,7 @@ namespace BELLEZA.Tests
             dsStammdaten lvSD = NewStammdaten();
             lvSD.tblZeitschemas[0].Delete();
             Assert.True(lvSD.tblMitarbeiter[0].IsZeitschemaNull());
-            Assert.Equal(0, lvSD.tblZS_Tag.Select().Length);
+            Assert.Empty(lvSD.tblZS_Tag.Select());
         }
     }
 }
