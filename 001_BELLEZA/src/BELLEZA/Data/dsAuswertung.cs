@@ -42,19 +42,14 @@ namespace BELLEZA
 
         public tblWMDataTable tblWM { get { return _tblWM; } }
 
-        public class tblAllgemeinDataTable : TypedTableBase<tblAllgemeinRow>
+        public class tblAllgemeinDataTable : cDataTable<tblAllgemeinRow>
         {
-            public tblAllgemeinDataTable()
+            public tblAllgemeinDataTable() : base("tblAllgemein", pBuilder => new tblAllgemeinRow(pBuilder))
             {
-                TableName = "tblAllgemein";
                 Columns.Add("Titel", typeof(string));
                 Columns.Add("AuswertungVon", typeof(DateTime));
                 Columns.Add("AuswertungBis", typeof(DateTime));
             }
-
-            public int Count { get { return Rows.Count; } }
-
-            public tblAllgemeinRow this[int pIndex] { get { return (tblAllgemeinRow)Rows[pIndex]; } }
 
             public tblAllgemeinRow NewtblAllgemeinRow() { return (tblAllgemeinRow)NewRow(); }
 
@@ -62,17 +57,8 @@ namespace BELLEZA
 
             public tblAllgemeinRow AddtblAllgemeinRow(string pTitel, DateTime pAuswertungVon, DateTime pAuswertungBis)
             {
-                tblAllgemeinRow lvRow = NewtblAllgemeinRow();
-                lvRow.ItemArray = new object[] { pTitel, pAuswertungVon, pAuswertungBis };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblAllgemeinRow)Rows.Add(pTitel, pAuswertungVon, pAuswertungBis);
             }
-
-            protected override DataTable CreateInstance() { return new tblAllgemeinDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblAllgemeinRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblAllgemeinRow); }
         }
 
         public class tblAllgemeinRow : DataRow
@@ -84,11 +70,10 @@ namespace BELLEZA
             public DateTime AuswertungBis { get { return (DateTime)this["AuswertungBis"]; } set { this["AuswertungBis"] = value; } }
         }
 
-        public class tblJahrDataTable : TypedTableBase<tblJahrRow>
+        public class tblJahrDataTable : cDataTable<tblJahrRow>
         {
-            public tblJahrDataTable()
+            public tblJahrDataTable() : base("tblJahr", pBuilder => new tblJahrRow(pBuilder))
             {
-                TableName = "tblJahr";
                 Columns.Add("VorNachName", typeof(string));
                 Columns.Add("Jahr", typeof(int));
                 Columns.Add("Monat", typeof(string));
@@ -100,27 +85,14 @@ namespace BELLEZA
                 Columns.Add("Krank", typeof(int));
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblJahrRow this[int pIndex] { get { return (tblJahrRow)Rows[pIndex]; } }
-
             public tblJahrRow NewtblJahrRow() { return (tblJahrRow)NewRow(); }
 
             public void AddtblJahrRow(tblJahrRow pRow) { Rows.Add(pRow); }
 
             public tblJahrRow AddtblJahrRow(string pVorNachName, int pJahr, string pMonat, int pNormalStd, int pUeberStd, int pArbeitszeit, int pSaldoNorm, int pSaldoUeberstd, int pKrank)
             {
-                tblJahrRow lvRow = NewtblJahrRow();
-                lvRow.ItemArray = new object[] { pVorNachName, pJahr, pMonat, pNormalStd, pUeberStd, pArbeitszeit, pSaldoNorm, pSaldoUeberstd, pKrank };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblJahrRow)Rows.Add(pVorNachName, pJahr, pMonat, pNormalStd, pUeberStd, pArbeitszeit, pSaldoNorm, pSaldoUeberstd, pKrank);
             }
-
-            protected override DataTable CreateInstance() { return new tblJahrDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblJahrRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblJahrRow); }
         }
 
         public class tblJahrRow : DataRow
@@ -138,11 +110,10 @@ namespace BELLEZA
             public int Krank { get { return (int)this["Krank"]; } set { this["Krank"] = value; } }
         }
 
-        public class tblWMDataTable : TypedTableBase<tblWMRow>
+        public class tblWMDataTable : cDataTable<tblWMRow>
         {
-            public tblWMDataTable()
+            public tblWMDataTable() : base("tblWM", pBuilder => new tblWMRow(pBuilder))
             {
-                TableName = "tblWM";
                 Columns.Add("ID", typeof(int));
                 Columns.Add("VorNachName", typeof(string));
                 Columns.Add("Tag", typeof(DateTime));
@@ -159,27 +130,14 @@ namespace BELLEZA
                 Columns.Add("SaldoKrank", typeof(int));
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblWMRow this[int pIndex] { get { return (tblWMRow)Rows[pIndex]; } }
-
             public tblWMRow NewtblWMRow() { return (tblWMRow)NewRow(); }
 
             public void AddtblWMRow(tblWMRow pRow) { Rows.Add(pRow); }
 
             public tblWMRow AddtblWMRow(int pID, string pVorNachName, DateTime pTag, int pNormalStd, int pUeberStd, int pArbeitszeit, int pPause, int pSaldoNorm, int pSaldoUeberstd, int pKrank, string pKommen, string pGehen, double pSaldoUrlaub, int pSaldoKrank)
             {
-                tblWMRow lvRow = NewtblWMRow();
-                lvRow.ItemArray = new object[] { pID, pVorNachName, pTag, pNormalStd, pUeberStd, pArbeitszeit, pPause, pSaldoNorm, pSaldoUeberstd, pKrank, pKommen, pGehen, pSaldoUrlaub, pSaldoKrank };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblWMRow)Rows.Add(pID, pVorNachName, pTag, pNormalStd, pUeberStd, pArbeitszeit, pPause, pSaldoNorm, pSaldoUeberstd, pKrank, pKommen, pGehen, pSaldoUrlaub, pSaldoKrank);
             }
-
-            protected override DataTable CreateInstance() { return new tblWMDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblWMRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblWMRow); }
         }
 
         public class tblWMRow : DataRow

@@ -38,11 +38,10 @@ namespace BELLEZA
 
         public tblBuchungen2DataTable tblBuchungen2 { get { return _tblBuchungen2; } }
 
-        public class tblBuchungen1DataTable : TypedTableBase<tblBuchungen1Row>
+        public class tblBuchungen1DataTable : cDataTable<tblBuchungen1Row>
         {
-            public tblBuchungen1DataTable()
+            public tblBuchungen1DataTable() : base("tblBuchungen1", pBuilder => new tblBuchungen1Row(pBuilder))
             {
-                TableName = "tblBuchungen1";
                 Columns.Add("ID", typeof(int));
                 Columns.Add("Tag", typeof(DateTime));
                 Columns.Add("WochenTag", typeof(byte));
@@ -57,27 +56,14 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblBuchungen1Row this[int pIndex] { get { return (tblBuchungen1Row)Rows[pIndex]; } }
-
             public tblBuchungen1Row NewtblBuchungen1Row() { return (tblBuchungen1Row)NewRow(); }
 
             public void AddtblBuchungen1Row(tblBuchungen1Row pRow) { Rows.Add(pRow); }
 
             public tblBuchungen1Row AddtblBuchungen1Row(int pID, DateTime pTag, byte pWochenTag, string pInfo, int pNormalStd, int pUeberStd, int pArbeitszeit, int pPause, int pSaldoNorm, int pSaldoUeberstd, int pKrank)
             {
-                tblBuchungen1Row lvRow = NewtblBuchungen1Row();
-                lvRow.ItemArray = new object[] { pID, pTag, pWochenTag, pInfo, pNormalStd, pUeberStd, pArbeitszeit, pPause, pSaldoNorm, pSaldoUeberstd, pKrank };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblBuchungen1Row)Rows.Add(pID, pTag, pWochenTag, pInfo, pNormalStd, pUeberStd, pArbeitszeit, pPause, pSaldoNorm, pSaldoUeberstd, pKrank);
             }
-
-            protected override DataTable CreateInstance() { return new tblBuchungen1DataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblBuchungen1Row(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblBuchungen1Row); }
         }
 
         public class tblBuchungen1Row : DataRow
@@ -99,11 +85,10 @@ namespace BELLEZA
             public tblBuchungen2Row[] GettblBuchungen2Rows() { return (tblBuchungen2Row[])GetChildRows(Table.ChildRelations["tblBuchungen1_tblBuchungen2"]); }
         }
 
-        public class tblBuchungen2DataTable : TypedTableBase<tblBuchungen2Row>
+        public class tblBuchungen2DataTable : cDataTable<tblBuchungen2Row>
         {
-            public tblBuchungen2DataTable()
+            public tblBuchungen2DataTable() : base("tblBuchungen2", pBuilder => new tblBuchungen2Row(pBuilder))
             {
-                TableName = "tblBuchungen2";
                 Columns.Add("ID", typeof(int));
                 Columns.Add("EventID", typeof(int));
                 Columns.Add("BuchungsArt", typeof(byte));
@@ -114,27 +99,14 @@ namespace BELLEZA
                 Columns.Add("BuchungsArtZeit", typeof(int));
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblBuchungen2Row this[int pIndex] { get { return (tblBuchungen2Row)Rows[pIndex]; } }
-
             public tblBuchungen2Row NewtblBuchungen2Row() { return (tblBuchungen2Row)NewRow(); }
 
             public void AddtblBuchungen2Row(tblBuchungen2Row pRow) { Rows.Add(pRow); }
 
             public tblBuchungen2Row AddtblBuchungen2Row(tblBuchungen1Row pParentRow, int pEventID, byte pBuchungsArt, string pInfo, string pZeit, int pLeserID, int pZFID, int pBuchungsArtZeit)
             {
-                tblBuchungen2Row lvRow = NewtblBuchungen2Row();
-                lvRow.ItemArray = new object[] { pParentRow["ID"], pEventID, pBuchungsArt, pInfo, pZeit, pLeserID, pZFID, pBuchungsArtZeit };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblBuchungen2Row)Rows.Add(pParentRow["ID"], pEventID, pBuchungsArt, pInfo, pZeit, pLeserID, pZFID, pBuchungsArtZeit);
             }
-
-            protected override DataTable CreateInstance() { return new tblBuchungen2DataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblBuchungen2Row(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblBuchungen2Row); }
         }
 
         public class tblBuchungen2Row : DataRow

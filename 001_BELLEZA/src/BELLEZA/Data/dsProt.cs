@@ -32,11 +32,10 @@ namespace BELLEZA
 
         public tblEventsDataTable tblEvents { get { return _tblEvents; } }
 
-        public class tblEventsDataTable : TypedTableBase<tblEventsRow>
+        public class tblEventsDataTable : cDataTable<tblEventsRow>
         {
-            public tblEventsDataTable()
+            public tblEventsDataTable() : base("tblEvents", pBuilder => new tblEventsRow(pBuilder))
             {
-                TableName = "tblEvents";
                 Columns.Add(new DataColumn("ID", typeof(int)) { AutoIncrement = true, AutoIncrementSeed = 1, AutoIncrementStep = 1 });
                 Columns.Add("LeserID", typeof(int));
                 Columns.Add("TransponderNr", typeof(string));
@@ -48,29 +47,16 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblEventsRow this[int pIndex] { get { return (tblEventsRow)Rows[pIndex]; } }
-
             public tblEventsRow NewtblEventsRow() { return (tblEventsRow)NewRow(); }
 
             public void AddtblEventsRow(tblEventsRow pRow) { Rows.Add(pRow); }
 
             public tblEventsRow AddtblEventsRow(int pLeserID, string pTransponderNr, DateTime pBuchungsDatum, byte pBuchungsArt, int pBuchungsArtZeit, int pMitID, int pZFID)
             {
-                tblEventsRow lvRow = NewtblEventsRow();
-                lvRow.ItemArray = new object[] { null, pLeserID, pTransponderNr, pBuchungsDatum, pBuchungsArt, pBuchungsArtZeit, pMitID, pZFID };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblEventsRow)Rows.Add(null, pLeserID, pTransponderNr, pBuchungsDatum, pBuchungsArt, pBuchungsArtZeit, pMitID, pZFID);
             }
 
             public tblEventsRow FindByID(int pID) { return (tblEventsRow)Rows.Find(pID); }
-
-            protected override DataTable CreateInstance() { return new tblEventsDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblEventsRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblEventsRow); }
         }
 
         public class tblEventsRow : DataRow

@@ -71,11 +71,10 @@ namespace BELLEZA
 
         public tblOptionsDataTable tblOptions { get { return _tblOptions; } }
 
-        public class tblMitarbeiterDataTable : TypedTableBase<tblMitarbeiterRow>
+        public class tblMitarbeiterDataTable : cDataTable<tblMitarbeiterRow>
         {
-            public tblMitarbeiterDataTable()
+            public tblMitarbeiterDataTable() : base("tblMitarbeiter", pBuilder => new tblMitarbeiterRow(pBuilder))
             {
-                TableName = "tblMitarbeiter";
                 Columns.Add(new DataColumn("ID", typeof(int)) { AutoIncrement = true, AutoIncrementSeed = 1, AutoIncrementStep = 1 });
                 Columns.Add("Name", typeof(string));
                 Columns.Add("Vorname", typeof(string));
@@ -99,19 +98,9 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblMitarbeiterRow this[int pIndex] { get { return (tblMitarbeiterRow)Rows[pIndex]; } }
-
             public tblMitarbeiterRow NewtblMitarbeiterRow() { return (tblMitarbeiterRow)NewRow(); }
 
             public void AddtblMitarbeiterRow(tblMitarbeiterRow pRow) { Rows.Add(pRow); }
-
-            protected override DataTable CreateInstance() { return new tblMitarbeiterDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblMitarbeiterRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblMitarbeiterRow); }
         }
 
         public class tblMitarbeiterRow : DataRow
@@ -152,18 +141,13 @@ namespace BELLEZA
             public tblZeitschemasRow tblZeitschemasRow { get { return (tblZeitschemasRow)GetParentRow(Table.ParentRelations["tblZeitschemas_tblMitarbeiter"]); } }
         }
 
-        public class tblAbteilungenDataTable : TypedTableBase<tblAbteilungenRow>
+        public class tblAbteilungenDataTable : cDataTable<tblAbteilungenRow>
         {
-            public tblAbteilungenDataTable()
+            public tblAbteilungenDataTable() : base("tblAbteilungen", pBuilder => new tblAbteilungenRow(pBuilder))
             {
-                TableName = "tblAbteilungen";
                 Columns.Add("Abteilung", typeof(string));
                 PrimaryKey = new DataColumn[] { Columns["Abteilung"] };
             }
-
-            public int Count { get { return Rows.Count; } }
-
-            public tblAbteilungenRow this[int pIndex] { get { return (tblAbteilungenRow)Rows[pIndex]; } }
 
             public tblAbteilungenRow NewtblAbteilungenRow() { return (tblAbteilungenRow)NewRow(); }
 
@@ -171,19 +155,10 @@ namespace BELLEZA
 
             public tblAbteilungenRow AddtblAbteilungenRow(string pAbteilung)
             {
-                tblAbteilungenRow lvRow = NewtblAbteilungenRow();
-                lvRow.ItemArray = new object[] { pAbteilung };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblAbteilungenRow)Rows.Add(pAbteilung);
             }
 
             public tblAbteilungenRow FindByAbteilung(string pAbteilung) { return (tblAbteilungenRow)Rows.Find(pAbteilung); }
-
-            protected override DataTable CreateInstance() { return new tblAbteilungenDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblAbteilungenRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblAbteilungenRow); }
         }
 
         public class tblAbteilungenRow : DataRow
@@ -193,11 +168,10 @@ namespace BELLEZA
             public string Abteilung { get { return (string)this["Abteilung"]; } set { this["Abteilung"] = value; } }
         }
 
-        public class tblZeitschemasDataTable : TypedTableBase<tblZeitschemasRow>
+        public class tblZeitschemasDataTable : cDataTable<tblZeitschemasRow>
         {
-            public tblZeitschemasDataTable()
+            public tblZeitschemasDataTable() : base("tblZeitschemas", pBuilder => new tblZeitschemasRow(pBuilder))
             {
-                TableName = "tblZeitschemas";
                 Columns.Add(new DataColumn("ID", typeof(int)) { AutoIncrement = true, AutoIncrementSeed = 1, AutoIncrementStep = 1 });
                 Columns.Add(new DataColumn("Bezeichnung", typeof(string)) { Unique = true });
                 Columns.Add(new DataColumn("MaxAZIsUS", typeof(bool)) { DefaultValue = false });
@@ -212,19 +186,9 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblZeitschemasRow this[int pIndex] { get { return (tblZeitschemasRow)Rows[pIndex]; } }
-
             public tblZeitschemasRow NewtblZeitschemasRow() { return (tblZeitschemasRow)NewRow(); }
 
             public void AddtblZeitschemasRow(tblZeitschemasRow pRow) { Rows.Add(pRow); }
-
-            protected override DataTable CreateInstance() { return new tblZeitschemasDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblZeitschemasRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblZeitschemasRow); }
         }
 
         public class tblZeitschemasRow : DataRow
@@ -246,11 +210,10 @@ namespace BELLEZA
             public tblZS_TagRow[] GettblZS_TagRowsByFK_tblZeitschemas_tblZS_Tag() { return (tblZS_TagRow[])GetChildRows(Table.ChildRelations["FK_tblZeitschemas_tblZS_Tag"]); }
         }
 
-        public class tblZS_TagDataTable : TypedTableBase<tblZS_TagRow>
+        public class tblZS_TagDataTable : cDataTable<tblZS_TagRow>
         {
-            public tblZS_TagDataTable()
+            public tblZS_TagDataTable() : base("tblZS_Tag", pBuilder => new tblZS_TagRow(pBuilder))
             {
-                TableName = "tblZS_Tag";
                 Columns.Add("ID", typeof(int));
                 Columns.Add("TagID", typeof(int));
                 Columns.Add(new DataColumn("Arbeitszeit", typeof(DateTime)) { DefaultValue = DateTime.MinValue });
@@ -259,19 +222,9 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["TagID"] };
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblZS_TagRow this[int pIndex] { get { return (tblZS_TagRow)Rows[pIndex]; } }
-
             public tblZS_TagRow NewtblZS_TagRow() { return (tblZS_TagRow)NewRow(); }
 
             public void AddtblZS_TagRow(tblZS_TagRow pRow) { Rows.Add(pRow); }
-
-            protected override DataTable CreateInstance() { return new tblZS_TagDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblZS_TagRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblZS_TagRow); }
         }
 
         public class tblZS_TagRow : DataRow
@@ -285,19 +238,14 @@ namespace BELLEZA
             public UInt16 Pause { get { return (UInt16)this["Pause"]; } set { this["Pause"] = value; } }
         }
 
-        public class tblTransponderDataTable : TypedTableBase<tblTransponderRow>
+        public class tblTransponderDataTable : cDataTable<tblTransponderRow>
         {
-            public tblTransponderDataTable()
+            public tblTransponderDataTable() : base("tblTransponder", pBuilder => new tblTransponderRow(pBuilder))
             {
-                TableName = "tblTransponder";
                 Columns.Add("TP", typeof(string));
                 Columns.Add("Bez", typeof(string));
                 PrimaryKey = new DataColumn[] { Columns["TP"] };
             }
-
-            public int Count { get { return Rows.Count; } }
-
-            public tblTransponderRow this[int pIndex] { get { return (tblTransponderRow)Rows[pIndex]; } }
 
             public tblTransponderRow NewtblTransponderRow() { return (tblTransponderRow)NewRow(); }
 
@@ -305,19 +253,10 @@ namespace BELLEZA
 
             public tblTransponderRow AddtblTransponderRow(string pTP, string pBez)
             {
-                tblTransponderRow lvRow = NewtblTransponderRow();
-                lvRow.ItemArray = new object[] { pTP, pBez };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblTransponderRow)Rows.Add(pTP, pBez);
             }
 
             public tblTransponderRow FindByTP(string pTP) { return (tblTransponderRow)Rows.Find(pTP); }
-
-            protected override DataTable CreateInstance() { return new tblTransponderDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblTransponderRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblTransponderRow); }
         }
 
         public class tblTransponderRow : DataRow
@@ -328,11 +267,10 @@ namespace BELLEZA
             public string Bez { get { return (string)this["Bez"]; } set { this["Bez"] = value; } }
         }
 
-        public class tblTerminalsDataTable : TypedTableBase<tblTerminalsRow>
+        public class tblTerminalsDataTable : cDataTable<tblTerminalsRow>
         {
-            public tblTerminalsDataTable()
+            public tblTerminalsDataTable() : base("tblTerminals", pBuilder => new tblTerminalsRow(pBuilder))
             {
-                TableName = "tblTerminals";
                 Columns.Add(new DataColumn("ID", typeof(int)) { AutoIncrement = true, AutoIncrementSeed = 1, AutoIncrementStep = 1 });
                 Columns.Add("Bez", typeof(string));
                 Columns.Add("COM_IP", typeof(string));
@@ -345,19 +283,9 @@ namespace BELLEZA
                 PrimaryKey = new DataColumn[] { Columns["ID"] };
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblTerminalsRow this[int pIndex] { get { return (tblTerminalsRow)Rows[pIndex]; } }
-
             public tblTerminalsRow NewtblTerminalsRow() { return (tblTerminalsRow)NewRow(); }
 
             public void AddtblTerminalsRow(tblTerminalsRow pRow) { Rows.Add(pRow); }
-
-            protected override DataTable CreateInstance() { return new tblTerminalsDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblTerminalsRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblTerminalsRow); }
         }
 
         public class tblTerminalsRow : DataRow
@@ -381,11 +309,10 @@ namespace BELLEZA
             public bool IsEventPtrNull() { return IsNull("EventPtr"); }
         }
 
-        public class tblFeiertageDataTable : TypedTableBase<tblFeiertageRow>
+        public class tblFeiertageDataTable : cDataTable<tblFeiertageRow>
         {
-            public tblFeiertageDataTable()
+            public tblFeiertageDataTable() : base("tblFeiertage", pBuilder => new tblFeiertageRow(pBuilder))
             {
-                TableName = "tblFeiertage";
                 Columns.Add("Name", typeof(string));
                 Columns.Add("FixDatum", typeof(DateTime));
                 Columns.Add(new DataColumn("Berechnet", typeof(bool)) { DefaultValue = false });
@@ -393,27 +320,14 @@ namespace BELLEZA
                 Columns.Add(new DataColumn("Activ", typeof(bool)) { DefaultValue = true });
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblFeiertageRow this[int pIndex] { get { return (tblFeiertageRow)Rows[pIndex]; } }
-
             public tblFeiertageRow NewtblFeiertageRow() { return (tblFeiertageRow)NewRow(); }
 
             public void AddtblFeiertageRow(tblFeiertageRow pRow) { Rows.Add(pRow); }
 
             public tblFeiertageRow AddtblFeiertageRow(string pName, DateTime pFixDatum, bool pBerechnet, short pTageNachOstern, bool pActiv)
             {
-                tblFeiertageRow lvRow = NewtblFeiertageRow();
-                lvRow.ItemArray = new object[] { pName, pFixDatum, pBerechnet, pTageNachOstern, pActiv };
-                Rows.Add(lvRow);
-                return lvRow;
+                return (tblFeiertageRow)Rows.Add(pName, pFixDatum, pBerechnet, pTageNachOstern, pActiv);
             }
-
-            protected override DataTable CreateInstance() { return new tblFeiertageDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblFeiertageRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblFeiertageRow); }
         }
 
         public class tblFeiertageRow : DataRow
@@ -427,11 +341,10 @@ namespace BELLEZA
             public bool Activ { get { return (bool)this["Activ"]; } set { this["Activ"] = value; } }
         }
 
-        public class tblOptionsDataTable : TypedTableBase<tblOptionsRow>
+        public class tblOptionsDataTable : cDataTable<tblOptionsRow>
         {
-            public tblOptionsDataTable()
+            public tblOptionsDataTable() : base("tblOptions", pBuilder => new tblOptionsRow(pBuilder))
             {
-                TableName = "tblOptions";
                 Columns.Add(new DataColumn("LogLevel", typeof(byte)) { DefaultValue = 1 });
                 Columns.Add(new DataColumn("RundungArtAZKommend", typeof(byte)) { DefaultValue = 0 });
                 Columns.Add(new DataColumn("RundungArtAZGehend", typeof(byte)) { DefaultValue = 0 });
@@ -444,19 +357,9 @@ namespace BELLEZA
                 Columns.Add("LastNewVersion", typeof(string));
             }
 
-            public int Count { get { return Rows.Count; } }
-
-            public tblOptionsRow this[int pIndex] { get { return (tblOptionsRow)Rows[pIndex]; } }
-
             public tblOptionsRow NewtblOptionsRow() { return (tblOptionsRow)NewRow(); }
 
             public void AddtblOptionsRow(tblOptionsRow pRow) { Rows.Add(pRow); }
-
-            protected override DataTable CreateInstance() { return new tblOptionsDataTable(); }
-
-            protected override DataRow NewRowFromBuilder(DataRowBuilder pBuilder) { return new tblOptionsRow(pBuilder); }
-
-            protected override Type GetRowType() { return typeof(tblOptionsRow); }
         }
 
         public class tblOptionsRow : DataRow
