@@ -210,9 +210,10 @@ namespace BELLEZA.Tests
             B("2026-07-03", 30);
             B("2025-12-31", 50);
             B("2026-07-01", 50, 0, lvVersteckt);
+            B("2027-07-01", 50);                          // anderes Jahr: nicht in pVons Jahr
 
             var lvU = new cBuchungen_CalcUrlaub();
-            lvU.Run(D("2026-01-01"), D("2026-12-31"));
+            lvU.Run(D("2026-01-01"), D("2027-12-31"));
 
             Assert.Equal(12, lvU._UrlaubList.Count);
             Assert.All(lvU._UrlaubList, m => Assert.Equal(31, m.Count));
