@@ -39,9 +39,9 @@ namespace Terminals
             return (pText.Sum(c => (int)c) & 0xFF).ToString("X2");
         }
 
-        public void StarteTcp()
+        public void StarteTcp(int pPort)
         {
-            _Listener = new TcpListener(IPAddress.Loopback, 0);
+            _Listener = new TcpListener(IPAddress.Loopback, pPort);
             _Listener.Start();
             Port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
             Starte(() => _Listener.AcceptTcpClient().GetStream());

@@ -14,7 +14,7 @@ namespace BELLEZA.Tests
     public class CalcTests
     {
         private readonly dsStammdaten.tblOptionsRow _Opt;
-        private readonly dsStammdaten.tblMitarbeiterRow _M;
+        private dsStammdaten.tblMitarbeiterRow _M;
 
         public CalcTests()
         {
@@ -42,7 +42,7 @@ namespace BELLEZA.Tests
         {
             var lvM = gv.Stammdaten.tblMitarbeiter.NewtblMitarbeiterRow();
             lvM.Name = pName;
-            lvM.Vorname = pVorname;
+            if (pVorname != null) lvM.Vorname = pVorname;
             if (pZeitschema != null) lvM.Zeitschema = pZeitschema;
             gv.Stammdaten.tblMitarbeiter.AddtblMitarbeiterRow(lvM);
             return lvM;
@@ -182,6 +182,7 @@ namespace BELLEZA.Tests
         [Fact]
         public void Auswertung_Jahr_EndingMidMonth_WritesUnfinishedMonth()
         {
+            _M = MA("Muster", null, "Std");               // ohne Vorname, wie pgMitarbeiters Neu
             KG("2026-01-05", "08:00-16:30");
             B("2026-02-09", 30);
 
@@ -193,8 +194,8 @@ namespace BELLEZA.Tests
             string lvFeb = new DateTime(2026, 2, 1).ToString("MMMM");
             Assert.Equal(new[]
             {
-                "Max Muster 2026 " + lvJan + " 480 0 10560 -10080 0",
-                "Max Muster 2026 " + lvFeb + " 480 0 3360 -12960 1",
+                " Muster 2026 " + lvJan + " 480 0 10560 -10080 0",
+                " Muster 2026 " + lvFeb + " 480 0 3360 -12960 1",
             }, lvJahr.Select(r => string.Join(" ", r.VorNachName, r.Jahr, r.Monat, r.NormalStd, r.UeberStd, r.Arbeitszeit, r.SaldoNorm, r.Krank)));
         }
 

@@ -56,7 +56,7 @@ namespace BELLEZA.Tests
         private static ZE03Terminal Terminal(bool pSeriell, int pEntryPtr = 0)
         {
             ZE03Terminal lvT = new ZE03Terminal { SerienNr = "0000123456", EntryPtr = pEntryPtr };
-            if (pSeriell) lvT.StarteSeriell(); else lvT.StarteTcp();
+            if (pSeriell) lvT.StarteSeriell(); else lvT.StarteTcp(0);
             lvT.Bucht("0001234567", T, "00");
             lvT.Bucht("0007654321", T.AddMinutes(5), "00");
             lvT.Bucht("0001234567", T.AddHours(9), "80");

@@ -25,7 +25,10 @@ namespace BELLEZA
         {
             btnLoeschen.Visibility = e.Content is iSD_Delete ? Visibility.Visible : Visibility.Collapsed;
             if (e.Content is iSD_Edit && e.Content is iSD_DataGrid)
+            {
+                ((iSD_DataGrid)e.Content).MyDataGrid.MouseDoubleClick -= MyDataGrid_MouseDoubleClick;
                 ((iSD_DataGrid)e.Content).MyDataGrid.MouseDoubleClick += MyDataGrid_MouseDoubleClick;
+            }
             CommandManager.InvalidateRequerySuggested();
         }
 

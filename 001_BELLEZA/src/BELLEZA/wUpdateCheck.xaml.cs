@@ -105,7 +105,7 @@ namespace BELLEZA
         string lvTmpFile = tempFolder + System.IO.Path.GetFileName(lvPath);
         c.DownloadFile(lvPath, lvTmpFile);
         // Setup starten
-        Process.Start(lvTmpFile);
+        Process.Start(new ProcessStartInfo(lvTmpFile) { UseShellExecute = true });
         System.Environment.Exit(0);
       }
       catch (Exception exc)

@@ -76,8 +76,8 @@ namespace BELLEZA
             public tblMitarbeiterDataTable() : base("tblMitarbeiter", pBuilder => new tblMitarbeiterRow(pBuilder))
             {
                 Columns.Add(new DataColumn("ID", typeof(int)) { AutoIncrement = true, AutoIncrementSeed = 1, AutoIncrementStep = 1 });
-                Columns.Add("Name", typeof(string));
-                Columns.Add("Vorname", typeof(string));
+                Columns.Add(new DataColumn("Name", typeof(string)) { DefaultValue = string.Empty });
+                Columns.Add(new DataColumn("Vorname", typeof(string)) { DefaultValue = string.Empty });
                 Columns.Add("Strasse", typeof(string));
                 Columns.Add("PLZ", typeof(string));
                 Columns.Add("Ort", typeof(string));
