@@ -124,6 +124,23 @@ namespace BELLEZA.Tests
         }
 
         [Fact]
+        public void Tcp_TerminalSchliesstVerbindung_NichtsGelesen()
+        {
+            TcpListener lvL = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            lvL.Start();
+            using (TcpClient lvTcpClient = new TcpClient("127.0.0.1", ((System.Net.IPEndPoint)lvL.LocalEndpoint).Port))
+            {
+                lvL.AcceptTcpClient().Close(); // liest danach 0 Bytes
+                lvL.Stop();
+                List<Daten> lvDatenList = new List<Daten>();
+                string lvEventPtr = "0100";
+                new ZE03Session(null, lvTcpClient, lvDatenList, 500, CancellationToken.None).Run(ref lvEventPtr, null, false);
+                Assert.Empty(lvDatenList);
+                Assert.Equal("0100", lvEventPtr);
+            }
+        }
+
+        [Fact]
         public void Seriell_ErsteLesung()
         {
             using (ZE03Terminal lvT = Terminal(true))
@@ -159,6 +176,36 @@ namespace BELLEZA.Tests
                 Assert.Equal("0001234567 260302 07:45 00", Text(lvDatenList[0]));
                 Assert.Equal("0007654321 260302 07:50 00;0001234567 260302 16:45 80", Text(lvDatenList[1]));
                 Assert.All(lvDL.Terminals, t => Assert.Empty(t.Buchungen));
+            }
+        }
+
+        /// <summary>Ein Datalogger, dessen erstes Terminal eine ungültige Minute meldet.</summary>
+        private class DataloggerFalscheZeit : Datalogger
+        {
+            protected override string Antwort(string pBefehl)
+            {
+                string lvA = base.Antwort(pBefehl);
+                return pBefehl == "LoadAll" ? lvA.Substring(0, 20) + "99" + lvA.Substring(22) : lvA;
+            }
+        }
+
+        [Fact]
+        public void Datalogger_TerminalMitFalscherZeit_BuchungenTrotzdemGelesen()
+        {
+            using (Datalogger lvDL = new DataloggerFalscheZeit())
+            {
+                lvDL.Terminals.Add(new Datalogger.Terminal { SerienNr = "SN000000000000000000", Wann = T });
+                lvDL.Terminals[0].Buchungen.Add(Geraet.Buchung("0001234567", T, "00"));
+                lvDL.StarteSeriell();
+
+                List<Daten> lvDatenList = new List<Daten>();
+                using (SerialPort lvSP = new SerialPort(lvDL.PortName, 57600))
+                {
+                    lvSP.Open();
+                    new DataloggerSession(lvSP, lvDatenList, 3000, CancellationToken.None).Run();
+                }
+
+                Assert.Equal("0001234567 260302 07:45 00", Text(lvDatenList.Single()));
             }
         }
     }

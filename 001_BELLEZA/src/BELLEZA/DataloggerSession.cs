@@ -72,8 +72,7 @@ namespace BELLEZA
                                 }
                                 catch (Exception ex)
                                 {
-                                    Log.AddLine_Err_Mthd(_WTAI + "Terminal " + i.ToString() + " (" + Device.SerienNr + ") Verarbeitungsfehler: " + sDevice + ": " + Environment.NewLine + ex.Message + Environment.NewLine + "Dieses Terminal wird übersprungen");
-                                    continue;
+                                    Log.AddLine_Err_Mthd(_WTAI + "Terminal " + i.ToString() + " (" + Device.SerienNr + ") Verarbeitungsfehler: " + sDevice + ": " + Environment.NewLine + ex.Message + Environment.NewLine + "Die Buchungen dieses Terminals werden trotzdem abgerufen");
                                 }
 
                                 Device.COM_IP = "BELLEZA Datalogger";

@@ -187,7 +187,7 @@ namespace BELLEZA
                         }
                     }
 
-                    if (_CancelTk.IsCancellationRequested) return;
+                    if (_CancelTk.IsCancellationRequested || Bytes2Move == 0) return; // 0 Bytes: Terminal hat die Verbindung geschlossen
                     _TCP_NWS.BeginRead(_TCP_Buff, 0, _TCP_Buff.Length, _TCP_ACB, null); //Next receive
 
                 }
