@@ -100,16 +100,16 @@ namespace BELLEZA
 
                                         try
                                         {
-                                            int iden = Convert.ToInt32(sBookings.Substring(12, 2));
+                                            int hour = Convert.ToInt32(sBookings.Substring(12, 2));
 
-                                            if (iden >= 40)
-                                                iden -= 40;
+                                            if (hour >= 40)
+                                                hour -= 40;
 
                                             DateTime dT = new DateTime(
                                                 2000 + Convert.ToInt32(sBookings.Substring(18, 2)),
                                                 Convert.ToInt32(sBookings.Substring(16, 2)),
                                                 Convert.ToInt32(sBookings.Substring(14, 2)),
-                                                iden,
+                                                hour,
                                                 Convert.ToInt32(sBookings.Substring(10, 2)),
                                                 0
                                                 );

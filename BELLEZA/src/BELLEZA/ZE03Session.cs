@@ -166,11 +166,11 @@ namespace BELLEZA
 
                             Log.AddLine_Mthd(LogLevel.Debug, _WTAI + "Verarbeite Buchung: " + lvDTR);
 
-                            int lvMinute = Convert.ToInt32(lvDTR.Substring(12,2));
-                            if (lvMinute >= 40) { lvMinute -= 40; }
+                            int lvHour = Convert.ToInt32(lvDTR.Substring(12,2));
+                            if (lvHour >= 40) { lvHour -= 40; }
 
                             DateTime lvDate = new DateTime(2000 + Convert.ToInt32(lvDTR.Substring(18,2)), Convert.ToInt32(lvDTR.Substring(16,2)),
-                                Convert.ToInt32(lvDTR.Substring(14,2)), lvMinute, Convert.ToInt32(lvDTR.Substring(10,2)), 0);
+                                Convert.ToInt32(lvDTR.Substring(14,2)), lvHour, Convert.ToInt32(lvDTR.Substring(10,2)), 0);
 
                             if (_CancelTk.IsCancellationRequested) return;
                             _Daten.Buchungen.Add(new Daten_Buchung(lvDTR.Substring(0, 10), lvDate, lvDTR.Substring(20,2)));

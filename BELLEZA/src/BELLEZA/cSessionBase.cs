@@ -16,7 +16,7 @@ namespace BELLEZA
     /// </summary>
     public class cSessionBase
     {
-        public const char STX = (char)0x02, _SOH = (char)0x01, EOT = (char)0x04, ACK = (char)0x06;
+        public const char STX = (char)0x02, SOH = (char)0x01, EOT = (char)0x04, ACK = (char)0x06;
         private const char NAC = (char)0x15;
         protected SerialPort _SP;
         protected TcpClient _TcpClient;
@@ -166,7 +166,7 @@ namespace BELLEZA
                             {
                                 Log.AddLine_Err_Mthd(_WTAI + "Unvollständige Nachricht empfangen, wird verworfen");
                             }
-                            else if (Msg_Buff[0] != _SOH) // <SOH>A: Buchung vom Terminal
+                            else if (Msg_Buff[0] != SOH) // <SOH>A: Buchung vom Terminal
                             {
                                 _MRE_LLHandled.Wait(_CancelTk);// Falls ein anderer Thread noch nicht verarbeitet hat (sollte nie vorkommen, aber man weiss ja nie ^^")
 

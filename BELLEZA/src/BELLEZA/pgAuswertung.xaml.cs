@@ -72,11 +72,11 @@ namespace BELLEZA
 		{
 			// Mitarbeiter in Liste schreiben
 			_SelMi.Clear();
-			dsStammdaten.tblMitarbeiterRow _M;
+			dsStammdaten.tblMitarbeiterRow lvM;
 			foreach (var xo in dgPersExists.SelectedItems)
 			{
-				_M = (xo as DataRowView).Row as dsStammdaten.tblMitarbeiterRow;
-				_SelMi.Add(_M);
+				lvM = (xo as DataRowView).Row as dsStammdaten.tblMitarbeiterRow;
+				_SelMi.Add(lvM);
 			}
 
 			_Bericht = (eBericht)Convert.ToByte(e.Parameter);
@@ -93,13 +93,13 @@ namespace BELLEZA
 			_wndProgress = new wProgress();
 			_wndProgress.Owner = Application.Current.MainWindow;
 
-			Task.Factory.StartNew(() => Calc1())
+			Task.Factory.StartNew(() => CalcAlleMitarbeiter())
 				.ContinueWith(ot => AfterCalcTask());
 			_wndProgress.ShowDialog();
 
-			DataTable xxxx = _Bericht != eBericht.Jahr ? _tblWM : (DataTable)_tblJahr;
-			xxxx.AcceptChanges();
-			new wReport(_Bericht,  _tblAG, xxxx ){Owner = Application.Current.MainWindow}.ShowDialog();
+			DataTable lvTbl = _Bericht != eBericht.Jahr ? _tblWM : (DataTable)_tblJahr;
+			lvTbl.AcceptChanges();
+			new wReport(_Bericht,  _tblAG, lvTbl ){Owner = Application.Current.MainWindow}.ShowDialog();
 			_tblAG = null;
 			_tblJahr = null;
 			_tblWM = null;
@@ -119,11 +119,11 @@ namespace BELLEZA
 				}));
 		}
 
-		private void Calc1()
+		private void CalcAlleMitarbeiter()
 		{
 			try
 			{
-				Parallel.ForEach(_SelMi, lvDR => Calc4(lvDR));
+				Parallel.ForEach(_SelMi, lvDR => CalcMitarbeiter(lvDR));
 			}
 			catch (Exception xe)
 			{
@@ -131,7 +131,7 @@ namespace BELLEZA
 			}
 		}
 
-		private void Calc4(dsStammdaten.tblMitarbeiterRow pM)
+		private void CalcMitarbeiter(dsStammdaten.tblMitarbeiterRow pM)
 		{
 			var cc = new cAuswertung_Calc(pM, _tblAG[0].AuswertungVon.Date, _tblAG[0].AuswertungBis.Date);
 			cc.Run(_Bericht, _tblJahr, _tblWM);

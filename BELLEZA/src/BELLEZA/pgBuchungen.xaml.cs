@@ -268,7 +268,7 @@ namespace BELLEZA
                         foreach (dsBuchungen.tblBuchungen2Row oR2 in o2)
                         {
                             dsProt.tblEventsRow oR3 = gv.Prot.tblEvents.FindByID(oR2.EventID);
-                            if (oR3 != null && oR3.BuchungsArt != (int)cENUM.BuchungsArt.Ende && oR3.BuchungsArt != (int)cENUM.BuchungsArt.Unterbrechung)
+                            if (oR3 != null && oR3.BuchungsArt != (byte)eBuchungsArt.Gehend && oR3.BuchungsArt != (byte)eBuchungsArt.Gehend_Manuell)
                             {
                                 oR3.ZFID = iNew;
                             }
@@ -604,7 +604,7 @@ namespace BELLEZA
                 return;
             }
             var r = dt2.SelectedItem as dsBuchungen.tblBuchungen2Row;
-            if (r.BuchungsArt != (int)cENUM.BuchungsArt.Normalstd && r.BuchungsArt != (int)cENUM.BuchungsArt.Ueberstunden)
+            if (r.BuchungsArt != (byte)eBuchungsArt.Kommend && r.BuchungsArt != (byte)eBuchungsArt.Kommend_Manuell)
             {
                 e.Handled = true;
                 return;

@@ -148,18 +148,18 @@ namespace BELLEZA
 
 						eBuchungsArt lvBASB = cmbStundentypSB.SelectedIndex == 0 ? eBuchungsArt.NormalStd_Manuell : eBuchungsArt.UeberStd_Manuell;
 
-						dsProt.tblEventsRow _Row = gv.Prot.tblEvents.SingleOrDefault(x => x.MitID == _M.ID && 
+						dsProt.tblEventsRow lvRow = gv.Prot.tblEvents.SingleOrDefault(x => x.MitID == _M.ID && 
 																						  x.BuchungsDatum.Date == xDTSB.Date && 
 																						  x.BuchungsArt == (byte)lvBASB);
 						if (rbEinbuchenSB.IsChecked.Value)
 						{
-							if (_Row != null)
+							if (lvRow != null)
 								throw new Exception("Es kann nicht mehrmals am selben Tag '" + CodaBib.gf.GetDescription(lvBASB) +"' gebucht werden!");
 							gv.Prot.tblEvents.AddtblEventsRow(0, string.Empty, xDTSB, (byte)lvBASB, nMinutes, _M.ID, ZFIDSB);
 						}
 						else
-							if (_Row != null)
-								_Row.Delete();
+							if (lvRow != null)
+								lvRow.Delete();
 							else
 								OK = true;
 						break;
@@ -182,11 +182,11 @@ namespace BELLEZA
 			}
 		}
 
-		private int WelchesZS(DateTime lvNeueBuchungDatum)
+		private int WelchesZS(DateTime pNeueBuchungDatum)
 		{
 			dsProt.tblEventsRow r1 = gv.Prot.tblEvents.LastOrDefault(x =>
 																		x.MitID == _M.ID && 
-																		x.BuchungsDatum.Date < lvNeueBuchungDatum.Date &&
+																		x.BuchungsDatum.Date < pNeueBuchungDatum.Date &&
 																		(x.BuchungsArt == 10 ||
 																		 x.BuchungsArt == 20)
 																	);
