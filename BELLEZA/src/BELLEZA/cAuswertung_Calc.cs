@@ -109,12 +109,12 @@ namespace BELLEZA
 
     protected override void Run40()
     {
-      if (_CurrEvent.BuchungsArt == 30) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
-      else if (_CurrEvent.BuchungsArt == 31) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
-      else if (_CurrEvent.BuchungsArt == 32) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
-      else if (_CurrEvent.BuchungsArt == 50) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
-      else if (_CurrEvent.BuchungsArt == 51) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
-      else if (_CurrEvent.BuchungsArt == 40)
+      if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Krank) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Fortbildung) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Schule) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Urlaub_Ganztag) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Urlaub_Halbtag) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Urlaub_Einbuchen)
       {
         int lvTime = Convert.ToInt32(Math.Truncate(_CurrEvent.BuchungsDatum.TimeOfDay.TotalMilliseconds));
         if (lvTime <= 0 && !_CurrEvent.IsBuchungsArtZeitNull())
@@ -123,8 +123,8 @@ namespace BELLEZA
         }
         else _WKGR_Kommend = "Urlaub +" + lvTime;
       }
-      else if (_CurrEvent.BuchungsArt == 60) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
-      else if (_CurrEvent.BuchungsArt == 61) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.NormalStd_Manuell) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.UeberStd_Manuell) _WKGR_Kommend = CodaBib.gf.GetDescription((eBuchungsArt)_CurrEvent.BuchungsArt);
 
       if (_WKGR_Kommend != null || _WKGR_Gehend != null)
       {

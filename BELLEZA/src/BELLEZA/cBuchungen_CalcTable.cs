@@ -22,10 +22,10 @@ namespace BELLEZA
     protected override void Run40()
     {
       var lvZeit = _CurrEvent.IsBuchungsArtZeitNull() ? 0 : _CurrEvent.BuchungsArtZeit;
-      if (_CurrEvent.BuchungsArt == 30) _Zeit = _CurrEvent.BuchungsDatum.ToString("ddd");
-      else if (_CurrEvent.BuchungsArt == 50) _Zeit = _CurrEvent.BuchungsDatum.ToString("ddd") + " Ganztags";
-      else if (_CurrEvent.BuchungsArt == 51) _Zeit = _CurrEvent.BuchungsDatum.ToString("ddd") + " Halbtags";
-      else if (_CurrEvent.BuchungsArt == 40)
+      if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Krank) _Zeit = _CurrEvent.BuchungsDatum.ToString("ddd");
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Urlaub_Ganztag) _Zeit = _CurrEvent.BuchungsDatum.ToString("ddd") + " Ganztags";
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Urlaub_Halbtag) _Zeit = _CurrEvent.BuchungsDatum.ToString("ddd") + " Halbtags";
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.Urlaub_Einbuchen)
       {
         int lvTime = Convert.ToInt32(Math.Truncate(_CurrEvent.BuchungsDatum.TimeOfDay.TotalMilliseconds));
         if (lvTime <= 0 && !_CurrEvent.IsBuchungsArtZeitNull())
@@ -34,8 +34,8 @@ namespace BELLEZA
         }
         else _Zeit = "+" + lvTime + " Tage";
       }
-      else if (_CurrEvent.BuchungsArt == 60) _Zeit = GiveZeitNU(_CurrEvent);
-      else if (_CurrEvent.BuchungsArt == 61) _Zeit = GiveZeitNU(_CurrEvent);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.NormalStd_Manuell) _Zeit = GiveZeitNU(_CurrEvent);
+      else if (_CurrEvent.BuchungsArt == (byte)eBuchungsArt.UeberStd_Manuell) _Zeit = GiveZeitNU(_CurrEvent);
 
 
       if (_Zeit == null) _dsBuchungen.tblBuchungen2.AddtblBuchungen2Row(_Buchungen1Row, _CurrEvent.ID, _CurrEvent.BuchungsArt, _InfoB, _CurrEvent.BuchungsDatum.ToString("ddd HH:mm"), _CurrEvent.LeserID, _CurrEvent.ZFID, lvZeit);

@@ -30,7 +30,7 @@ namespace BELLEZA
         if (!lvM.IsAusblendenNull() && lvM.Ausblenden) continue;
         foreach (var lvE in gv.Prot.tblEvents)
         {
-          if (lvE.MitID != lvM.ID || (lvE.BuchungsArt != 50 && lvE.BuchungsArt != 51)) continue;
+          if (lvE.MitID != lvM.ID || (lvE.BuchungsArt != (byte)eBuchungsArt.Urlaub_Ganztag && lvE.BuchungsArt != (byte)eBuchungsArt.Urlaub_Halbtag)) continue;
           if (lvE.BuchungsDatum.Date < pVon.Date || lvE.BuchungsDatum.Date > pBis.Date || lvE.BuchungsDatum.Year != lvJahr) continue;
           var lvTag = _UrlaubList[lvE.BuchungsDatum.Month - 1][lvE.BuchungsDatum.Day - 1];
           if (lvTag.Mitarbeiter == null) lvTag.Mitarbeiter = new List<cJU_UrlaubTagMD>();

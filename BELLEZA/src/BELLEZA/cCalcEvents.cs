@@ -117,37 +117,37 @@ namespace BELLEZA
                 lvKommen = -1;
               }
             }
-            else if (lvE.BuchungsArt == 30)
+            else if (lvE.BuchungsArt == (byte)eBuchungsArt.Krank)
             {
               _Krank_Tag = 1;
               _NormalStd_Tag += _Arbeitszeit_Tag;
               AddInfoT("K");
             }
-            else if (lvE.BuchungsArt >= 31 && lvE.BuchungsArt <= 33)
+            else if (lvE.BuchungsArt >= (byte)eBuchungsArt.Fortbildung && lvE.BuchungsArt <= (byte)eBuchungsArt.Sonstiges)
             {
               _NormalStd_Tag += _Arbeitszeit_Tag;
-              AddInfoT("BSO".Substring(lvE.BuchungsArt - 31, 1));
+              AddInfoT("BSO".Substring(lvE.BuchungsArt - (byte)eBuchungsArt.Fortbildung, 1));
             }
-            else if (lvE.BuchungsArt == 40)
+            else if (lvE.BuchungsArt == (byte)eBuchungsArt.Urlaub_Einbuchen)
             {
               int lvTime = Convert.ToInt32(Math.Truncate(lvE.BuchungsDatum.TimeOfDay.TotalMilliseconds));
               if (lvTime <= 0 && !lvE.IsBuchungsArtZeitNull()) _SaldoUrlaub += (double)lvE.BuchungsArtZeit / 10;
               else _SaldoUrlaub += lvTime;
             }
-            else if (lvE.BuchungsArt == 50)
+            else if (lvE.BuchungsArt == (byte)eBuchungsArt.Urlaub_Ganztag)
             {
               _NormalStd_Tag += _Arbeitszeit_Tag;
               _SaldoUrlaub -= 1;
               AddInfoT("U");
             }
-            else if (lvE.BuchungsArt == 51)
+            else if (lvE.BuchungsArt == (byte)eBuchungsArt.Urlaub_Halbtag)
             {
               _NormalStd_Tag += _Arbeitszeit_Tag / 2;
               _SaldoUrlaub -= 0.5;
               AddInfoT("H");
             }
-            else if (lvE.BuchungsArt == 60) _NormalStd_Tag += lvZeit;
-            else if (lvE.BuchungsArt == 61) _UeberStd_Tag += lvZeit;
+            else if (lvE.BuchungsArt == (byte)eBuchungsArt.NormalStd_Manuell) _NormalStd_Tag += lvZeit;
+            else if (lvE.BuchungsArt == (byte)eBuchungsArt.UeberStd_Manuell) _UeberStd_Tag += lvZeit;
             if (lvHooks) Run40();
           }
 
@@ -198,12 +198,12 @@ namespace BELLEZA
 
     private static bool IstKommen(dsProt.tblEventsRow pE)
     {
-      return pE.BuchungsArt == 10 || pE.BuchungsArt == 20;
+      return pE.BuchungsArt == (byte)eBuchungsArt.Kommend || pE.BuchungsArt == (byte)eBuchungsArt.Kommend_Manuell;
     }
 
     private static bool IstGehen(dsProt.tblEventsRow pE)
     {
-      return pE.BuchungsArt == 11 || pE.BuchungsArt == 21;
+      return pE.BuchungsArt == (byte)eBuchungsArt.Gehend || pE.BuchungsArt == (byte)eBuchungsArt.Gehend_Manuell;
     }
 
     private void AddInfoT(string pCode)

@@ -169,12 +169,12 @@ namespace BELLEZA
                         TcpClient lvTcpClient = null;                                       // lvTcpClient wird die IP-Verbindung
 
                         //Serielle Verbindung herstellen
-                        if (lvTR.Typ == 0 || lvTR.Typ == 2)
+                        if (lvTR.Typ == (byte)eTermTypes.Seriell || lvTR.Typ == (byte)eTermTypes.Datalogger)
                         {
                             lvSP = new SerialPort(lvTR.COM_IP, 57600);                          // lvSP wird die serielle Schnittstelle
                             lvSP.Open();
                         }
-                        else if (lvTR.Typ == 1)
+                        else if (lvTR.Typ == (byte)eTermTypes.Ethernet)
                         {
                             //TCP Verbindung herstellen
                             lvTcpClient = new TcpClient();
@@ -219,7 +219,7 @@ namespace BELLEZA
 
                         string lvSerienNr = lvTR.IsSerienNrNull() ? null : lvTR.SerienNr;       // Selektieren SerienNr aus Datenbank
 
-                        if (lvTR.Typ == 0 || lvTR.Typ == 1)
+                        if (lvTR.Typ == (byte)eTermTypes.Seriell || lvTR.Typ == (byte)eTermTypes.Ethernet)
                         {
                             // Session aufbauen, Buchungen laden.
                             ZE03Session lvZES = new ZE03Session(lvSP, lvTcpClient, lvDatenList, 3000, pCT);
@@ -227,7 +227,7 @@ namespace BELLEZA
                             x.Wait();
 
                         }
-                        else if (lvTR.Typ == 2)
+                        else if (lvTR.Typ == (byte)eTermTypes.Datalogger)
                         {
                             DataloggerSession lvDLS = new DataloggerSession(lvSP, lvDatenList, 3000, pCT);
                             var x = Task.Factory.StartNew(() => lvDLS.Run(), pCT);
@@ -354,11 +354,11 @@ namespace BELLEZA
                     // Zuordnung f. BuchungsArt zwischen BELLEZA und GSM-Server-BELLEZA
                     byte lvBA;
                     if (lvD2.BuchungsArt == "00")
-                        lvBA = 10;
+                        lvBA = (byte)eBuchungsArt.Kommend;
                     else if (lvD2.BuchungsArt == "80")
-                        lvBA = 11;
+                        lvBA = (byte)eBuchungsArt.Gehend;
                     else
-                        lvBA = 0;
+                        lvBA = (byte)eBuchungsArt.Unbekannt;
 
                     bool lvDoubleOk = true;
                     if (pCheckDoubles)

@@ -96,7 +96,7 @@ namespace BELLEZA
 
 						IEnumerable<dsProt.tblEventsRow> ex =
 							from e2 in gv.Prot.tblEvents
-							where e2.MitID == _M.ID && e2.BuchungsDatum.Date >= vonU.Date && e2.BuchungsDatum.Date <= bisU.Date && (e2.BuchungsArt == 50 || e2.BuchungsArt == 51)
+							where e2.MitID == _M.ID && e2.BuchungsDatum.Date >= vonU.Date && e2.BuchungsDatum.Date <= bisU.Date && (e2.BuchungsArt == (byte)eBuchungsArt.Urlaub_Ganztag || e2.BuchungsArt == (byte)eBuchungsArt.Urlaub_Halbtag)
 							select e2;
 
 						if (rbEinbuchenU.IsChecked.Value)
@@ -187,8 +187,8 @@ namespace BELLEZA
 			dsProt.tblEventsRow r1 = gv.Prot.tblEvents.LastOrDefault(x =>
 																		x.MitID == _M.ID && 
 																		x.BuchungsDatum.Date < pNeueBuchungDatum.Date &&
-																		(x.BuchungsArt == 10 ||
-																		 x.BuchungsArt == 20)
+																		(x.BuchungsArt == (byte)eBuchungsArt.Kommend ||
+																		 x.BuchungsArt == (byte)eBuchungsArt.Kommend_Manuell)
 																	);
 			if (r1 != null)
 				return r1.ZFID;

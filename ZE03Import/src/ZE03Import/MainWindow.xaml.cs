@@ -324,7 +324,7 @@ namespace ZE03Import
                         if (!dr.IsDBNull(8))
                         {
                             ip = dr[8].ToString().Trim();
-                            trow.Typ = 1;
+                            trow.Typ = (byte)BELLEZA.eTermTypes.Ethernet;
                             trow.COM_IP = ip;
                         }
                         else
