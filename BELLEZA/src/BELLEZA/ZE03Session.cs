@@ -61,7 +61,7 @@ namespace BELLEZA
                 string lvEntryPtrValue = lvEntryPtr.Substring(2, 2) + lvEntryPtr.Substring(0, 2);
                 UInt16 lvEntryPtr_Int = Convert.ToUInt16(lvEntryPtrValue, 16);
                 if (lvEntryPtr_Int >= 2900)
-                    throw new Exception("EntryPtr hat ungültigen wert: " + lvEntryPtrValue.ToString());
+                    throw new Exception("EntryPtr hat ungültigen wert: " + lvEntryPtrValue);
 
                 if (pEventPtr == null || pEventPtr == string.Empty)
                 {
@@ -208,7 +208,7 @@ namespace BELLEZA
             }
             finally
             {
-                if (_Daten.Buchungen.Count > 0 && lvGrabSuccesfull != false)
+                if (_Daten.Buchungen.Count > 0 && lvGrabSuccesfull)
                 {
                     _Daten.Wann = DateTime.Now;
                     _DatenList.Add(_Daten);

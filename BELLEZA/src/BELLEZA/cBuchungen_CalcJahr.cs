@@ -24,7 +24,7 @@ namespace BELLEZA
           // Tage abfangen wenn Monat keine 29-31 Tage hat
           lvDay = new cJU_Tag();
           //only days that exist in the month
-          lvDay.ValidDay = (lvDaysCount >= lvDayCnt) ? true : false;
+          lvDay.ValidDay = lvDaysCount >= lvDayCnt;
           if (lvDay.ValidDay) lvDay.ThisDay = new DateTime(year, lvMonCnt, lvDayCnt);
 
           lvMonth.Add(lvDay);

@@ -8,14 +8,12 @@ namespace BELLEZA
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool lvB = (bool)value;
-            return !lvB;
+            return !(bool)value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool lvB = (bool)value;
-            return !lvB;
+            return !(bool)value;
         }
     }
 }

@@ -8,14 +8,12 @@ namespace BELLEZA
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            eTermTypes ldr = (eTermTypes)System.Convert.ToByte(value);
-            return ldr;
+            return (eTermTypes)System.Convert.ToByte(value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            eTermTypes ldr = (eTermTypes)value;
-            return (byte)ldr;
+            return (byte)(eTermTypes)value;
         }
     }
 }

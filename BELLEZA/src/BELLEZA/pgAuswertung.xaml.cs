@@ -62,9 +62,7 @@ namespace BELLEZA
 					lblBis.Foreground = Brushes.Red;
 				}
 
-				e.CanExecute =	(dgPersExists.SelectedItems.Count > 0) 
-								? lvbOK
-								: false;
+				e.CanExecute = dgPersExists.SelectedItems.Count > 0 && lvbOK;
 			}
 		}
 

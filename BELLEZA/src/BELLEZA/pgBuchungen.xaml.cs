@@ -313,11 +313,11 @@ namespace BELLEZA
 				if(dgJahr.SelectedCells.Count > 0)
 				{
 					DataGridCellInfo oCell = dgJahr.SelectedCells[0];
-					pD1 = ((oCell.Item as List<cJU_Tag>)[dgJahr.SelectedCells[0].Column.DisplayIndex] as cJU_Tag).ThisDay;
+					pD1 = (oCell.Item as List<cJU_Tag>)[dgJahr.SelectedCells[0].Column.DisplayIndex].ThisDay;
 					if(dgJahr.SelectedCells.Count > 1)
 					{
 						DataGridCellInfo oCell2 = dgJahr.SelectedCells[dgJahr.SelectedCells.Count - 1];
-						pD2 = ((oCell2.Item as List<cJU_Tag>)[dgJahr.SelectedCells[dgJahr.SelectedCells.Count - 1].Column.DisplayIndex] as cJU_Tag).ThisDay;
+						pD2 = (oCell2.Item as List<cJU_Tag>)[dgJahr.SelectedCells[dgJahr.SelectedCells.Count - 1].Column.DisplayIndex].ThisDay;
 					}
 					else
 					{
@@ -487,7 +487,7 @@ namespace BELLEZA
             {
                 DataGridCellInfo oCell = e.AddedCells[0];
                 var oUrlaubTagList = (oCell.Item as List<cJU_UrlaubTag>);
-                dgUrlaubPersonen.ItemsSource = (oUrlaubTagList[e.AddedCells[0].Column.DisplayIndex] as cJU_UrlaubTag).Mitarbeiter;
+                dgUrlaubPersonen.ItemsSource = oUrlaubTagList[e.AddedCells[0].Column.DisplayIndex].Mitarbeiter;
 
             }
             else
@@ -609,18 +609,14 @@ namespace BELLEZA
                 e.Handled = true;
                 return;
             }
-            var r1 = dt2.ItemContainerGenerator.ContainerFromIndex(dt2.SelectedIndex);
-            var r2 = r1 as DataGridRow;
-            var r3 = r2.ContextMenu;
-            var r4 = r3.Items[0];
-            var m = r4 as MenuItem;
+            var m = (dt2.ItemContainerGenerator.ContainerFromIndex(dt2.SelectedIndex) as DataGridRow).ContextMenu.Items[0] as MenuItem;
             if(r.IsBuchungsArtZeitNull())
             {
                 m.IsChecked = false;
             }
             else
             {
-                m.IsChecked = r.BuchungsArtZeit > 0 ? true : false;
+                m.IsChecked = r.BuchungsArtZeit > 0;
             }
         }
     }

@@ -132,7 +132,7 @@ namespace BELLEZA
 
     private void Window_Closing(object sender, CancelEventArgs e)
     {
-      e.Cancel = !(_Task == null);
+      e.Cancel = _Task != null;
     }
   }
 }
