@@ -17,7 +17,7 @@ namespace BELLEZA
     public class cSessionBase
     {
         public const char STX = (char)0x02, SOH = (char)0x01, EOT = (char)0x04, ACK = (char)0x06;
-        private const char NAC = (char)0x15;
+        private const char NAK = (char)0x15;
         protected SerialPort _SP;
         protected TcpClient _TcpClient;
         protected bool _IsDataLogger;
