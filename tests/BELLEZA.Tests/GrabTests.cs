@@ -141,6 +141,28 @@ namespace BELLEZA.Tests
         }
 
         [Fact]
+        public void Tcp_VerbindungAbgebrochen_ClientTrotzdemGeschlossen()
+        {
+            TcpListener lvL = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            lvL.Start();
+            using (TcpClient lvTcpClient = new TcpClient("127.0.0.1", ((System.Net.IPEndPoint)lvL.LocalEndpoint).Port))
+            {
+                Socket lvS = lvL.AcceptSocket();
+                lvL.Stop();
+                ZE03Session lvZES = new ZE03Session(null, lvTcpClient, new List<Daten>(), 500, CancellationToken.None);
+                new Thread(() =>
+                {
+                    lvS.Receive(new byte[64]); // 'H' Befehl, dann bricht die Verbindung ab (RST)
+                    lvS.LingerState = new LingerOption(true, 0);
+                    lvS.Close();
+                }).Start();
+                string lvEventPtr = "0100";
+                lvZES.Run(ref lvEventPtr, null, false);
+                Assert.Null(lvTcpClient.Client);
+            }
+        }
+
+        [Fact]
         public void Seriell_ErsteLesung()
         {
             using (ZE03Terminal lvT = Terminal(true))

@@ -245,11 +245,14 @@ namespace BELLEZA
                         byte[] b = Encoding.ASCII.GetBytes("CX9B");
                         _TCP_NWS.Write(b, 0, b.Length);
                         _TCP_NWS.Close();
-                        _TcpClient.Close();
                     }
                     catch (Exception ex)
                     {
                         Log.AddLine_Err_Mthd(_WTAI + "Tcp Close: " + ex.Message);
+                    }
+                    finally
+                    {
+                        _TcpClient.Close();
                     }
                 }
             }

@@ -207,6 +207,7 @@ namespace BELLEZA
         protected void SetDateTimeNow()
         {
             StringBuilder cmd = new StringBuilder(30);
+            DateTime now = DateTime.Now; // einmal lesen, damit alle Felder denselben Zeitpunkt zeigen
 
             if (_IsDataLogger)
             {
@@ -215,17 +216,17 @@ namespace BELLEZA
             else
             {
                 cmd.Append("SU");
-                cmd.Append(DateTime.Now.Second.ToString("00"));
+                cmd.Append(now.Second.ToString("00"));
             }
 
-            cmd.Append(DateTime.Now.Minute.ToString("00"));
-            cmd.Append(DateTime.Now.Hour.ToString("00"));
+            cmd.Append(now.Minute.ToString("00"));
+            cmd.Append(now.Hour.ToString("00"));
 
-            int dayOfWeek = (int)DateTime.Now.DayOfWeek + 1;
+            int dayOfWeek = (int)now.DayOfWeek + 1;
             cmd.Append(dayOfWeek.ToString("00"));
-            cmd.Append(DateTime.Now.Day.ToString("00"));
-            cmd.Append(DateTime.Now.Month.ToString("00"));
-            cmd.Append(DateTime.Now.ToString("yy"));
+            cmd.Append(now.Day.ToString("00"));
+            cmd.Append(now.Month.ToString("00"));
+            cmd.Append(now.ToString("yy"));
 
             if (_CancelTk.IsCancellationRequested) return;
 

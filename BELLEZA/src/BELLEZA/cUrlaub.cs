@@ -63,7 +63,7 @@ namespace BELLEZA
           else if (Mitarbeiter.Count == 1) return Brushes.LightBlue;
         }
         // Wochenende, aber nicht gearbeitet
-        else if (DOW > 4) return Brushes.BlanchedAlmond;
+        if (DOW > 4) return Brushes.BlanchedAlmond;
         // nicht gearbeitet und nicht Wochende und auch kein Feiertag
         return Brushes.White;
       }

@@ -133,8 +133,8 @@ namespace BELLEZA
 				string[] lvLS = lvS.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 				if (lvLS.Length < 3)
 					return;
-				int lvVerInt = Convert.ToInt32(CodaBib.gf.AssemblyVersion.Replace(".", string.Empty));
-				int lvActVerInt = Convert.ToInt32(lvLS[0].Replace(".", string.Empty));
+				Version lvVerInt = new Version(CodaBib.gf.AssemblyVersion);
+				Version lvActVerInt = new Version(lvLS[0]);
 				if (lvActVerInt > lvVerInt)
 				{
 					this.Dispatcher.BeginInvoke(new Action(() =>

@@ -325,7 +325,7 @@ namespace BELLEZA
 					}
 				}
 			}
-			if(pD2 < pD1) pD2 = pD1;
+			if(pD2 < pD1) { DateTime lvT = pD1; pD1 = pD2; pD2 = lvT; }
 			wManBuchung oMB = new wManBuchung(oMA, pD1, pD2);
 			oMB.Owner = Application.Current.MainWindow;
 			oMB.ShowDialog();

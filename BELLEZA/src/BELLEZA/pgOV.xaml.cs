@@ -178,7 +178,7 @@ namespace BELLEZA
                         {
                             //TCP Verbindung herstellen
                             lvTcpClient = new TcpClient();
-                            Task lvT = Task.Factory.StartNew(() => { try { lvTcpClient.Connect(lvTR.COM_IP, 10001); } catch { } }, pCT);
+                            Task lvT = Task.Factory.StartNew(() => lvTcpClient.Connect(lvTR.COM_IP, 10001), pCT);
                             if (!lvT.Wait(3000, pCT))
                             {
                                 lvTcpClient = null;
@@ -391,6 +391,7 @@ namespace BELLEZA
                     return;
                 }
 
+                ChannelFactory<IDataExchange> lvChannel = null;
                 try
                 {
                     Dispatcher.Invoke(new Action(() => { progressBar1.IsIndeterminate = true; }));
@@ -415,7 +416,7 @@ namespace BELLEZA
 
                     // Dienst erreichen
                     Log.AddLine_Mthd(LogLevel.Overview, "Verbinde zu: " + lvOptRow.GSMExchangeIP + ":" + lvOptRow.GSMExchangePort);
-                    ChannelFactory<IDataExchange> lvChannel = new ChannelFactory<IDataExchange>(lvBinding, new EndpointAddress("net.tcp://" + lvOptRow.GSMExchangeIP + ":" + lvOptRow.GSMExchangePort + "/DataExchange"));
+                    lvChannel = new ChannelFactory<IDataExchange>(lvBinding, new EndpointAddress("net.tcp://" + lvOptRow.GSMExchangeIP + ":" + lvOptRow.GSMExchangePort + "/DataExchange"));
                     IDataExchange lvDE = lvChannel.CreateChannel();
 
                     Log.AddLine_Mthd(LogLevel.Overview, "Hole Daten...");
@@ -454,6 +455,7 @@ namespace BELLEZA
                 }
                 catch (Exception ex)
                 {
+                    if (lvChannel != null) lvChannel.Abort();
                     Log.AddLine_Err_Mthd(ex.Message);
                 }
             }

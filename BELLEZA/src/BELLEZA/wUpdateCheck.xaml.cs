@@ -55,8 +55,8 @@ namespace BELLEZA
           lblCurrVersion.Foreground = System.Windows.Media.Brushes.Black;
         }));
 
-        int lvIhrVersion = Convert.ToInt32(CodaBib.gf.AssemblyVersion.Replace(".", string.Empty));
-        int lvLatestVersion = Convert.ToInt32(lvLS[0].Replace(".", string.Empty));
+        Version lvIhrVersion = new Version(CodaBib.gf.AssemblyVersion);
+        Version lvLatestVersion = new Version(lvLS[0]);
         if (lvLatestVersion > lvIhrVersion)
         {
           _64BitPfad = lvLS[1];
