@@ -133,9 +133,9 @@ namespace BELLEZA
 				string[] lvLS = lvS.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 				if (lvLS.Length < 3)
 					return;
-				Version lvVerInt = new Version(CodaBib.gf.AssemblyVersion);
-				Version lvActVerInt = new Version(lvLS[0]);
-				if (lvActVerInt > lvVerInt)
+				Version lvVer = new Version(CodaBib.gf.AssemblyVersion);
+				Version lvActVer = new Version(lvLS[0]);
+				if (lvActVer > lvVer)
 				{
 					this.Dispatcher.BeginInvoke(new Action(() =>
 					{
